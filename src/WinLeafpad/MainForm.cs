@@ -18,6 +18,7 @@ namespace WinLeafpad
         private ToolStripStatusLabel capsLockStatusLabel;
         private ToolStripStatusLabel numLockStatusLabel;
         private ToolStripStatusLabel insertStatusLabel;
+        private bool insertKeyToggled;
 
         public MainForm()
         {
@@ -143,6 +144,8 @@ namespace WinLeafpad
             UpdateStatusBar();
 
             // Subscribe to events
+            richTextBox.SelectionChanged += RichTextBox_SelectionChanged;
+            richTextBox.KeyDown += (s, e) => { if (e.KeyCode == Keys.Insert) insertKeyToggled = !insertKeyToggled; };
             Timer timer = new Timer { Interval = 500 };
             timer.Tick += Timer_Tick;
             timer.Start();
@@ -172,7 +175,7 @@ namespace WinLeafpad
             numLockStatusLabel.ForeColor = Control.IsKeyLocked(Keys.NumLock) ? Color.Black : Color.Gray;
 
             insertStatusLabel.Text = "Insert";
-            insertStatusLabel.ForeColor = Control.IsKeyLocked(Keys.Insert) ? Color.Black : Color.Gray;
+            insertStatusLabel.ForeColor = insertKeyToggled ? Color.Black : Color.Gray;
         }
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
