@@ -56,7 +56,7 @@ namespace WinLeafpad
             fileMenu.DropDownItems.Add("Exit", null, (s, e) => Close());
 
             editMenu.DropDownItems.Add("Copy", null, (s, e) => richTextBox.Copy());
-            editMenu.DropDownItems.Add("Paste", null, (s, e) => richTextBox.Paste());
+            editMenu.DropDownItems.Add("Paste", null, (s, e) => richTextBox.Paste(DataFormats.GetFormat(DataFormats.Text)));
             editMenu.DropDownItems.Add("Cut", null, (s, e) => richTextBox.Cut());
             editMenu.DropDownItems.Add("Delete", null, (s, e) => richTextBox.SelectedText = "");
             editMenu.DropDownItems.Add("Select All", null, (s, e) => richTextBox.SelectAll());
@@ -109,7 +109,7 @@ namespace WinLeafpad
             // Add context menu to RichTextBox
             ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
             contextMenuStrip.Items.Add("Copy", null, (s, e) => richTextBox.Copy());
-            contextMenuStrip.Items.Add("Paste", null, (s, e) => richTextBox.Paste());
+            contextMenuStrip.Items.Add("Paste", null, (s, e) => richTextBox.Paste(DataFormats.GetFormat(DataFormats.Text)));
             contextMenuStrip.Items.Add("Cut", null, (s, e) => richTextBox.Cut());
             contextMenuStrip.Items.Add("Delete", null, (s, e) => richTextBox.SelectedText = "");
             contextMenuStrip.Items.Add("Select All", null, (s, e) => richTextBox.SelectAll());
