@@ -127,7 +127,13 @@ namespace WinLeafpad.Tests
             Assert.Empty(Click(Item("File", "Save")));
             Assert.Equal("one\ntwo\nthree", File.ReadAllText(opened));
 
-            Assert.Single(Click(Item("File", "Save As..."), Answer("Save", saved)));
+            string[] types = null;
+            Assert.Single(Click(Item("File", "Save As..."), dialog =>
+            {
+                types = dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDownList).Items.Cast<string>().ToArray();
+                Answer("Save", saved)(dialog);
+            }));
+            Assert.Equal(new[] { "Text Documents (*.txt)", "All Files (*.*)" }, types);
             box.AppendText("\nfour");
             Click(Item("File", "Save"));
             Assert.Equal("one\ntwo\nthree\nfour", File.ReadAllText(saved));
@@ -199,8 +205,11 @@ namespace WinLeafpad.Tests
             Assert.Equal(20, box.Font.Size);
             for (DateTime end = DateTime.Now.AddSeconds(0.6); DateTime.Now < end;) Application.DoEvents();
             Assert.Equal("Size : 20", form.Controls.OfType<StatusStrip>().Single().Items[1].Text);
-            Assert.Equal(new[] { "Enter Font Size: ", "Invalid Input: Please enter a valid font size." },
-                Click(Item("Format", "Font...", "Size", "Enter Size..."), Answer("OK", "0"), Answer("OK")));
+            foreach (string invalid in new[] { "0", "1601" })
+            {
+                Assert.Equal(new[] { "Enter Font Size: ", "Invalid Input: Please enter a valid font size." },
+                    Click(Item("Format", "Font...", "Size", "Enter Size..."), Answer("OK", invalid), Answer("OK")));
+            }
             Assert.Equal(20, box.Font.Size);
 
             Click(Item("Format", "Font...", "Default Font"));
