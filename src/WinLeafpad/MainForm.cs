@@ -186,6 +186,7 @@ namespace WinLeafpad
                 if (result == DialogResult.Yes)
                 {
                     SaveFile(sender, e);
+                    e.Cancel = richTextBox.Modified;
                 }
                 else if (result == DialogResult.Cancel)
                 {
@@ -202,6 +203,7 @@ namespace WinLeafpad
                 if (result == DialogResult.Yes)
                 {
                     SaveFile(sender, e);
+                    if (richTextBox.Modified) return;
                 }
                 else if (result == DialogResult.Cancel)
                 {
@@ -234,6 +236,7 @@ namespace WinLeafpad
             else
             {
                 richTextBox.SaveFile(currentFilePath, RichTextBoxStreamType.PlainText);
+                richTextBox.Modified = false;
             }
         }
 
@@ -247,6 +250,7 @@ namespace WinLeafpad
                 {
                     currentFilePath = saveFileDialog.FileName;
                     richTextBox.SaveFile(currentFilePath, RichTextBoxStreamType.PlainText);
+                    richTextBox.Modified = false;
                 }
             }
         }

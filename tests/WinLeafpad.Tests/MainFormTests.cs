@@ -134,10 +134,12 @@ namespace WinLeafpad.Tests
                 Answer("Save", saved)(dialog);
             }));
             Assert.Equal(new[] { "Text Documents (*.txt)", "All Files (*.*)" }, types);
-            box.AppendText("\nfour");
+            box.SelectedText = "\nfour";
             Click(Item("File", "Save"));
             Assert.Equal("one\ntwo\nthree\nfour", File.ReadAllText(saved));
             Assert.Equal("one\ntwo\nthree", File.ReadAllText(opened));
+            Assert.Empty(Click(Item("File", "Exit")));
+            Assert.False(form.Visible);
         }
 
         [Fact]
@@ -149,11 +151,15 @@ namespace WinLeafpad.Tests
 
             Assert.Equal(prompt, Click(Item("File", "New"), Answer("Cancel")));
             Assert.Equal("draft", box.Text);
+            Assert.Equal(2, Click(Item("File", "New"), Answer("Yes"), Answer("Cancel")).Count);
+            Assert.Equal("draft", box.Text);
             Assert.Equal(prompt, Click(Item("File", "New"), Answer("No")));
             Assert.Equal("", box.Text);
 
             box.SelectedText = "kept";
             Assert.Equal(prompt, Click(Item("File", "Exit"), Answer("Cancel")));
+            Assert.True(form.Visible);
+            Assert.Equal(2, Click(Item("File", "Exit"), Answer("Yes"), Answer("Cancel")).Count);
             Assert.True(form.Visible);
             Assert.Equal(2, Click(Item("File", "Exit"), Answer("Yes"), Answer("Save", saved)).Count);
             Assert.Equal("kept", File.ReadAllText(saved));
