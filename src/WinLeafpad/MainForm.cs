@@ -56,7 +56,7 @@ namespace WinLeafpad
             fileMenu.DropDownItems.Add("Exit", null, (s, e) => Close());
 
             editMenu.DropDownItems.Add("Copy", null, (s, e) => richTextBox.Copy());
-            editMenu.DropDownItems.Add("Paste", null, (s, e) => richTextBox.Paste(DataFormats.GetFormat(DataFormats.Text)));
+            editMenu.DropDownItems.Add("Paste", null, (s, e) => richTextBox.Paste(DataFormats.GetFormat(DataFormats.UnicodeText)));
             editMenu.DropDownItems.Add("Cut", null, (s, e) => richTextBox.Cut());
             editMenu.DropDownItems.Add("Delete", null, (s, e) => richTextBox.SelectedText = "");
             editMenu.DropDownItems.Add("Select All", null, (s, e) => richTextBox.SelectAll());
@@ -109,7 +109,7 @@ namespace WinLeafpad
             // Add context menu to RichTextBox
             ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
             contextMenuStrip.Items.Add("Copy", null, (s, e) => richTextBox.Copy());
-            contextMenuStrip.Items.Add("Paste", null, (s, e) => richTextBox.Paste(DataFormats.GetFormat(DataFormats.Text)));
+            contextMenuStrip.Items.Add("Paste", null, (s, e) => richTextBox.Paste(DataFormats.GetFormat(DataFormats.UnicodeText)));
             contextMenuStrip.Items.Add("Cut", null, (s, e) => richTextBox.Cut());
             contextMenuStrip.Items.Add("Delete", null, (s, e) => richTextBox.SelectedText = "");
             contextMenuStrip.Items.Add("Select All", null, (s, e) => richTextBox.SelectAll());
@@ -235,7 +235,7 @@ namespace WinLeafpad
             }
             else
             {
-                richTextBox.SaveFile(currentFilePath, RichTextBoxStreamType.PlainText);
+                System.IO.File.WriteAllText(currentFilePath, richTextBox.Text);
                 richTextBox.Modified = false;
             }
         }
@@ -249,7 +249,7 @@ namespace WinLeafpad
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     currentFilePath = saveFileDialog.FileName;
-                    richTextBox.SaveFile(currentFilePath, RichTextBoxStreamType.PlainText);
+                    System.IO.File.WriteAllText(currentFilePath, richTextBox.Text);
                     richTextBox.Modified = false;
                 }
             }
@@ -431,7 +431,7 @@ namespace WinLeafpad
             // Check for dark mode argument
             if (args.Length > 0 && args[0].Equals("darkmode", StringComparison.OrdinalIgnoreCase))
             {
-                form.UpdateDarkMode(true);
+                form.ToggleDarkMode(form, EventArgs.Empty);
             }
 
             Application.Run(form);

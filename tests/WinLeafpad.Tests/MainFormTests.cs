@@ -101,17 +101,21 @@ namespace WinLeafpad.Tests
         public void DarkmodeArgumentStartsDark()
         {
             Color back = Color.Empty;
+            ToolStripMenuItem darkModeItem = null;
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) =>
             {
                 timer.Stop();
                 Form started = Application.OpenForms.Cast<Form>().Last();
                 back = started.Controls.OfType<RichTextBox>().Single().BackColor;
+                darkModeItem = (ToolStripMenuItem)Item(started.MainMenuStrip, "View").DropDownItems[0];
                 started.Close();
             };
             timer.Start();
             MainForm.Main(new[] { "darkmode" });
             Assert.Equal(0x3F3F3F, back.ToArgb() & 0xFFFFFF);
+            Assert.Equal("Disable Dark Mode", darkModeItem.Text);
+            Assert.True(darkModeItem.Checked);
         }
 
         [Fact]
@@ -119,13 +123,13 @@ namespace WinLeafpad.Tests
         {
             string opened = Path.Combine(folder, "opened.txt");
             string saved = Path.Combine(folder, "saved.txt");
-            File.WriteAllText(opened, "one\ntwo");
+            File.WriteAllText(opened, "one\ntwo €");
 
             Assert.Single(Click(Item("File", "Open"), Answer("Open", opened)));
-            Assert.Equal("one\ntwo", box.Text);
+            Assert.Equal("one\ntwo €", box.Text);
             box.AppendText("\nthree");
             Assert.Empty(Click(Item("File", "Save")));
-            Assert.Equal("one\ntwo\nthree", File.ReadAllText(opened));
+            Assert.Equal("one\ntwo €\nthree", File.ReadAllText(opened));
 
             string[] types = null;
             Assert.Single(Click(Item("File", "Save As..."), dialog =>
@@ -134,10 +138,11 @@ namespace WinLeafpad.Tests
                 Answer("Save", saved)(dialog);
             }));
             Assert.Equal(new[] { "Text Documents (*.txt)", "All Files (*.*)" }, types);
+            Assert.Equal("one\ntwo €\nthree", File.ReadAllText(saved));
             box.SelectedText = "\nfour";
             Click(Item("File", "Save"));
-            Assert.Equal("one\ntwo\nthree\nfour", File.ReadAllText(saved));
-            Assert.Equal("one\ntwo\nthree", File.ReadAllText(opened));
+            Assert.Equal("one\ntwo €\nthree\nfour", File.ReadAllText(saved));
+            Assert.Equal("one\ntwo €\nthree", File.ReadAllText(opened));
             Assert.Empty(Click(Item("File", "Exit")));
             Assert.False(form.Visible);
         }
@@ -169,23 +174,23 @@ namespace WinLeafpad.Tests
         [Fact]
         public void EditMenuAndRightClickMenuWorkOnTheSelection()
         {
-            box.Text = "abc def";
+            box.Text = "äbc def";
             box.Select(0, 3);
             Click(Item("Edit", "Copy"));
             box.Select(7, 0);
             Click(Item("Edit", "Paste"));
-            Assert.Equal("abc defabc", box.Text);
+            Assert.Equal("äbc defäbc", box.Text);
 
             box.Select(0, 4);
             Click(Item("Edit", "Cut"));
-            Assert.Equal("defabc", box.Text);
+            Assert.Equal("defäbc", box.Text);
             box.Select(6, 0);
             Click(Item(box.ContextMenuStrip, "Paste"));
-            Assert.Equal("defabcabc ", box.Text);
+            Assert.Equal("defäbcäbc ", box.Text);
 
             box.Select(0, 3);
             Click(Item("Edit", "Delete"));
-            Assert.Equal("abcabc ", box.Text);
+            Assert.Equal("äbcäbc ", box.Text);
             Click(Item("Edit", "Select All"));
             Assert.Equal(box.Text.Length, box.SelectionLength);
         }
