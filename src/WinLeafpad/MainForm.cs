@@ -341,7 +341,6 @@ namespace WinLeafpad
             FontStyle[] styles = new FontStyle[] { FontStyle.Regular, FontStyle.Italic, FontStyle.Bold, FontStyle.Bold | FontStyle.Italic };
             foreach (FontStyle style in styles)
             {
-                Font fontStyle = new Font(fontName, richTextBox.Font.Size, style);
                 ToolStripMenuItem styleItem = new ToolStripMenuItem(style.ToString(), null, (s, e) => ChangeFontStyle(style))
                 {
                     Checked = richTextBox.Font.Style == style
