@@ -61,7 +61,7 @@ namespace WinLeafpad
             editMenu.DropDownItems.Add("Delete", null, (s, e) => richTextBox.SelectedText = "");
             editMenu.DropDownItems.Add("Select All", null, (s, e) => richTextBox.SelectAll());
 
-            ToolStripMenuItem format = new ToolStripMenuItem("Font...");
+            ToolStripMenuItem fontMenuItem = new ToolStripMenuItem("Font...");
 
             fontSubMenu = new ToolStripMenuItem("Font");
             styleSubMenu = new ToolStripMenuItem("Style");
@@ -81,13 +81,13 @@ namespace WinLeafpad
             // Add size submenu items
             sizeSubMenu.DropDownItems.Add("Enter Size...", null, EnterFontSize);
 
-            format.DropDownItems.Add(fontSubMenu);
-            format.DropDownItems.Add(styleSubMenu);
-            format.DropDownItems.Add(sizeSubMenu);
-            format.DropDownItems.Add(defaultFontMenuItem);
+            fontMenuItem.DropDownItems.Add(fontSubMenu);
+            fontMenuItem.DropDownItems.Add(styleSubMenu);
+            fontMenuItem.DropDownItems.Add(sizeSubMenu);
+            fontMenuItem.DropDownItems.Add(defaultFontMenuItem);
 
             formatMenu.DropDownItems.Add(wordWrapMenuItem);
-            formatMenu.DropDownItems.Add(format);
+            formatMenu.DropDownItems.Add(fontMenuItem);
 
             // View menu
             darkModeMenuItem = new ToolStripMenuItem("Enable Dark Mode");
