@@ -121,7 +121,7 @@ namespace WinLeafpad
 
             // Initialize the submenu states
             UpdateFontSubMenu("Consolas");
-            UpdateStyleSubMenu("Consolas");
+            UpdateStyleSubMenu();
             UpdateSizeSubMenu(12);
 
             // Status strip setup
@@ -273,7 +273,7 @@ namespace WinLeafpad
         private void ChangeFont(string fontName)
         {
             richTextBox.Font = new Font(fontName, richTextBox.Font.Size, richTextBox.Font.Style);
-            UpdateStyleSubMenu(fontName);
+            UpdateStyleSubMenu();
             UpdateFontSubMenu(fontName);
         }
 
@@ -322,7 +322,7 @@ namespace WinLeafpad
         {
             richTextBox.Font = new Font("Consolas", 12, FontStyle.Regular);
             UpdateFontSubMenu("Consolas");
-            UpdateStyleSubMenu("Consolas");
+            UpdateStyleSubMenu();
             UpdateSizeSubMenu(12);
         }
 
@@ -334,7 +334,7 @@ namespace WinLeafpad
             }
         }
 
-        private void UpdateStyleSubMenu(string fontName)
+        private void UpdateStyleSubMenu()
         {
             styleSubMenu.DropDownItems.Clear();
 
@@ -360,7 +360,7 @@ namespace WinLeafpad
         private void ChangeFontStyle(FontStyle style)
         {
             richTextBox.Font = new Font(richTextBox.Font.FontFamily, richTextBox.Font.Size, style);
-            UpdateStyleSubMenu(richTextBox.Font.FontFamily.Name);
+            UpdateStyleSubMenu();
         }
 
         private void ShowAboutDialog(object sender, EventArgs e)
