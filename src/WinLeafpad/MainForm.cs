@@ -249,8 +249,7 @@ namespace WinLeafpad
                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     currentFilePath = saveFileDialog.FileName;
-                    System.IO.File.WriteAllText(currentFilePath, richTextBox.Text);
-                    richTextBox.Modified = false;
+                    SaveFile(sender, e);
                 }
             }
         }
